@@ -16,8 +16,8 @@ namespace RoR2
         public SkinDef[] baseSkins;
         public UnlockableDef unlockableDef;
         public GameObjectActivation[] gameObjectActivations;
-        public CharacterModel.RendererInfo[] rendererInfos = new CharacterModel.RendererInfo[0];
-        public MeshReplacement[] meshReplacements = new MeshReplacement[0];
+        public CharacterModel.RendererInfo[] rendererInfos;
+        public MeshReplacement[] meshReplacements;
         public MinionSkinReplacement[] minionSkinReplacements;
         public ProjectileGhostReplacement[] projectileGhostReplacements;
 

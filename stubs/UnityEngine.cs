@@ -104,7 +104,7 @@ namespace UnityEngine
             }
         }
 
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+        public IEnumerator GetEnumerator() => children.GetEnumerator();
     }
 
     public class MonoBehaviour : Component
