@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Security.Permissions;
 using BepInEx;
 using MonoMod.RuntimeDetour;
 using MonoMod.RuntimeDetour.HookGen;
@@ -13,10 +11,6 @@ using RuneFoxMods.DynamicSkins;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using static Kunou.KunouPlugin;
-using Logger = BepInEx.Logging.Logger;
 
 namespace Kunou
 {

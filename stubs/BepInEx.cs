@@ -1,5 +1,5 @@
 // Stand-in for the BepInEx mod loader: the plug-in attribute, the plug-in base class with its
-// logger, and log sources that print to the console.
+// logger, and a log source that prints to the console.
 using System;
 using System.Reflection;
 using BepInEx.Logging;
@@ -26,7 +26,7 @@ namespace BepInEx
     {
         protected BaseUnityPlugin()
         {
-            Logger = Logging.Logger.CreateLogSource(GetType().GetCustomAttribute<BepInPlugin>().Name);
+            Logger = new ManualLogSource(GetType().GetCustomAttribute<BepInPlugin>().Name);
         }
 
         protected ManualLogSource Logger { get; }
@@ -47,10 +47,5 @@ namespace BepInEx.Logging
         public void LogWarning(object data) => Console.WriteLine($"[Warning:{SourceName}] {data}");
 
         public void LogError(object data) => Console.WriteLine($"[Error  :{SourceName}] {data}");
-    }
-
-    public static class Logger
-    {
-        public static ManualLogSource CreateLogSource(string sourceName) => new ManualLogSource(sourceName);
     }
 }
