@@ -32,7 +32,7 @@ namespace Kunou
         private static AssetBundle assetBundle;
         private static event EventHandler<SkinAddedArgs> CommandoBodyKunouSkinSkinAddedEvent;
 
-        public class SkinAddedArgs : System.EventArgs
+        public class SkinAddedArgs : EventArgs
         {
             public SkinDef skinDef { get; }
             public GameObject bodyPrefab { get; }
@@ -234,8 +234,7 @@ namespace Kunou
                         );
                     }
                 );
-                (skin as UnityEngine.Object).name =
-                    skinName;
+                skin.name = skinName;
                 skin.nameToken = "NIX_SKIN_KUNOUSKIN_NAME";
                 skin.rootObject = model;
                 // The built-in first skin is used as the base, so anything this skin leaves
