@@ -435,7 +435,7 @@ namespace Kunou
             {
                 KunouSkintailRModification.dynamicBoneData = new DynamicBoneData(
                     "tailR", 0.416f, null, 0.08f, null, 0.563f, null, 0.341f, null, 0.05f, null, 0f,
-                    new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f),
+                    Vector3.zero, Vector3.zero, Vector3.zero,
                     new List<DynamicBoneColliderData>()
                     {
                         new DynamicBoneColliderData("pelvis", DynamicBoneCollider.Direction.Y,
@@ -446,7 +446,7 @@ namespace Kunou
 
                 KunouSkintailLModification.dynamicBoneData = new DynamicBoneData(
                     "tailL", 0.38f, null, 0.119f, null, 0.589f, null, 0.155f, null, 0.05f, null, 0f,
-                    new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f),
+                    Vector3.zero, Vector3.zero, Vector3.zero,
                     new List<DynamicBoneColliderData>()
                     {
                         new DynamicBoneColliderData("pelvis", DynamicBoneCollider.Direction.Y,
@@ -457,7 +457,7 @@ namespace Kunou
 
                 KunouSkintailRMModification.dynamicBoneData = new DynamicBoneData(
                     "tailRM", 0.525f, null, 0.072f, null, 0.664f, null, 0.353f, null, 0.05f, null, 0f,
-                    new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f),
+                    Vector3.zero, Vector3.zero, Vector3.zero,
                     new List<DynamicBoneColliderData>()
                     {
                         new DynamicBoneColliderData("pelvis", DynamicBoneCollider.Direction.Y,
@@ -468,7 +468,7 @@ namespace Kunou
 
                 KunouSkintailRBModification.dynamicBoneData = new DynamicBoneData(
                     "tailRB", 0.5f, null, 0.1f, null, 0.765f, null, 0.491f, null, 0.05f, null, 0f,
-                    new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f),
+                    Vector3.zero, Vector3.zero, Vector3.zero,
                     new List<DynamicBoneColliderData>()
                     {
                         new DynamicBoneColliderData("pelvis", DynamicBoneCollider.Direction.Y,
@@ -479,7 +479,7 @@ namespace Kunou
 
                 KunouSkintailLMModification.dynamicBoneData = new DynamicBoneData(
                     "tailLM", 0.227f, null, 0.1f, null, 0.551f, null, 0.207f, null, 0.05f, null, 0f,
-                    new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f),
+                    Vector3.zero, Vector3.zero, Vector3.zero,
                     new List<DynamicBoneColliderData>()
                     {
                         new DynamicBoneColliderData("pelvis", DynamicBoneCollider.Direction.Y,
@@ -490,7 +490,7 @@ namespace Kunou
 
                 KunouSkintailLBModification.dynamicBoneData = new DynamicBoneData(
                     "tailLB", 0.491f, null, 0.1f, null, 0.768f, null, 0.454f, null, 0.05f, null, 0f,
-                    new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f),
+                    Vector3.zero, Vector3.zero, Vector3.zero,
                     new List<DynamicBoneColliderData>()
                     {
                         new DynamicBoneColliderData("pelvis", DynamicBoneCollider.Direction.Y,
@@ -501,7 +501,7 @@ namespace Kunou
 
                 KunouSkinearsLModification.dynamicBoneData = new DynamicBoneData(
                     "earsL", 0.335f, null, 0.1f, null, 0.63f, null, 0.289f, null, 0.05f, null, 0f,
-                    new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f),
+                    Vector3.zero, Vector3.zero, Vector3.zero,
                     new List<DynamicBoneColliderData>()
                     {
                         new DynamicBoneColliderData("head", DynamicBoneCollider.Direction.Y,
@@ -512,7 +512,7 @@ namespace Kunou
 
                 KunouSkinearsRModification.dynamicBoneData = new DynamicBoneData(
                     "earsR", 0.335f, null, 0.1f, null, 0.63f, null, 0.289f, null, 0.05f, null, 0f,
-                    new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f),
+                    Vector3.zero, Vector3.zero, Vector3.zero,
                     new List<DynamicBoneColliderData>()
                     {
                         new DynamicBoneColliderData("head", DynamicBoneCollider.Direction.Y,

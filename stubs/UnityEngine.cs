@@ -165,6 +165,8 @@ namespace UnityEngine
             this.z = z;
         }
 
+        public static Vector3 zero => new Vector3(0f, 0f, 0f);
+
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
